@@ -31,9 +31,8 @@ namespace StopWatch
             for (int i = 0; i < sws.splitTimes.Count; i++) //save split times
             {
                 XmlNode aNode = xmldoc.CreateNode(XmlNodeType.Element, "time", "");
-                // Each split is stored as total milliseconds, and Restore rebuilds it with
-                // TimeSpan.FromMilliseconds; for example, a split of 1.5 seconds is written as
-                // "1500".
+                // Each split is stored as total milliseconds, and Restore rebuilds it to the
+                // tick; for example, a split of 1.5 seconds is written as "1500".
                 aNode.InnerText = ((TimeSpan)sws.splitTimes[i]).TotalMilliseconds.ToString();
                 splittimes.AppendChild(aNode);
             }
@@ -62,7 +61,7 @@ namespace StopWatch
             // An empty split element adds no times and leaves splitTimes empty.
             for (int i = 0; i < xmldoc.DocumentElement.ChildNodes[2].ChildNodes.Count; i++)
             {
-                TimeSpan ts = TimeSpan.FromMilliseconds(double.Parse(xmldoc.DocumentElement.ChildNodes[2].ChildNodes[i].InnerText));
+                TimeSpan ts = TimeSpan.FromTicks((long)Math.Round(double.Parse(xmldoc.DocumentElement.ChildNodes[2].ChildNodes[i].InnerText) * TimeSpan.TicksPerMillisecond));
                 sws.splitTimes.Add(ts);
             }
             return sws;
