@@ -48,9 +48,12 @@ namespace StopWatch
             STARTED = false;
             pause = true;
             stopwatch.Stop();
-            // Stop must follow a successful Start, because tickThread is null otherwise.
-            tickThread.Dispose();
-            tickThread = null;
+            // The user and a tick reaching zero may both call Stop, so only the first disposes the tick timer.
+            System.Threading.Timer tick = Interlocked.Exchange(ref this.tickThread, null);
+            if (tick != null)
+            {
+                tick.Dispose();
+            }
         }
         public void Reset()
         {
@@ -70,8 +73,8 @@ namespace StopWatch
         }
         private void timerCheck(object o)
         {
-            // The alarmed flag keeps later ticks from raising TimesUp again for the same run.
-            if (TimeRemaining.TotalSeconds <= 0 && !alarmed)
+            // A tick queued before Stop is ignored, and the alarmed flag keeps later ticks from raising TimesUp again for the same run.
+            if (STARTED && TimeRemaining.TotalSeconds <= 0 && !alarmed)
             {
                 // In repeat mode, Reset clears the alarmed flag and Start creates a new tick
                 // timer, so the countdown restarts from the full TimerTime.

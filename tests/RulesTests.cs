@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using Xunit;
 
@@ -49,6 +50,15 @@ namespace StopWatch.Tests
             Thread.Sleep(1200);
             Assert.Equal(1, alarms);
             Assert.False(timer.STARTED);
+
+            // a tick queued before the user stops at zero neither throws nor alarms
+            timer.SetToZero();
+            timer.TimerTime = TimeSpan.FromMilliseconds(1);
+            timer.Start();
+            Thread.Sleep(20);
+            timer.Stop();
+            typeof(Timer).GetMethod("timerCheck", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(timer, new object[] { null });
+            Assert.Equal(1, alarms);
         }
 
         [Fact]
