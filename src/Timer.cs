@@ -69,7 +69,7 @@ namespace StopWatch
                 this.Stop();
             }
             this.Reset();
-            timerTime = new TimeSpan(0, 0, 0); ;
+            timerTime = TimeSpan.Zero;
         }
         private void timerCheck(object o)
         {
@@ -111,7 +111,7 @@ namespace StopWatch
                 }
                 else if (this.alarmed)
                 {
-                    timeRemaining = new TimeSpan(0, 0, 0);
+                    timeRemaining = TimeSpan.Zero;
                 }
                 else
                 {
