@@ -39,8 +39,7 @@ namespace StopWatch.Properties
                 {
                     // This name must match the embedded resource's base name, or resource lookups
                     // fail at run time.
-                    ResourceManager temp = new ResourceManager("StopWatch.Properties.Resources", typeof(Resources).Assembly);
-                    _resMgr = temp;
+                    _resMgr = new ResourceManager("StopWatch.Properties.Resources", typeof(Resources).Assembly);
                 }
                 return _resMgr;
             }
