@@ -5,7 +5,7 @@ using System.Windows.Forms;
 namespace StopWatch
 {
     /// <summary>
-    /// This class contains main entryoint for the program and nothing else
+    /// This class contains main entry point for the program and nothing else
     /// </summary>
     static class Program
     {

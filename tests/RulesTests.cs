@@ -7,7 +7,7 @@ using Xunit;
 namespace StopWatch.Tests
 {
     /// <summary>
-    /// The rules that the window's jobs rest on.
+    /// The rules that the window's pages rest on.
     /// </summary>
     public class RulesTests
     {
